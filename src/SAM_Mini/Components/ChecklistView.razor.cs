@@ -25,10 +25,10 @@ namespace SAM_Mini.Components
         [Inject]
         private ChecklistService _checklistService { get; set; }
 
-        public string getChecklistURL = "https://checklist-api.example/api/OrderChecklist/GetChecklist";
-        public string getLinksURL = "https://checklist-api.example/api/OrderChecklist/GetCatererLinks";
-        public string sendNotReceivedURL = "https://checklist-api.example/api/OrderChecklist/SendNotReceived";
-        public string addChecklistURL = "https://checklist-api.example/api/OrderChecklist/SaveChecklist";
+        public string getChecklistURL = ApiAddress.Of("https://checklist-api.example/api/OrderChecklist/GetChecklist");
+        public string getLinksURL = ApiAddress.Of("https://checklist-api.example/api/OrderChecklist/GetCatererLinks");
+        public string sendNotReceivedURL = ApiAddress.Of("https://checklist-api.example/api/OrderChecklist/SendNotReceived");
+        public string addChecklistURL = ApiAddress.Of("https://checklist-api.example/api/OrderChecklist/SaveChecklist");
         
         private List<OrderChecklist> Checklist { get; set; } = new List<OrderChecklist>();
 

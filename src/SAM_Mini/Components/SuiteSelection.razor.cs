@@ -162,7 +162,7 @@ namespace SAM_Mini.Components
             {
                 try
                 {
-                    questions = await new HttpClient().GetFromJsonAsync<List<FacilitatorQuestion>>("https://questions-api.example/api/Facilitator/GetAllQuestions");
+                    questions = await new HttpClient().GetFromJsonAsync<List<FacilitatorQuestion>>(ApiAddress.Of("https://questions-api.example/api/Facilitator/GetAllQuestions"));
                     if (questions == null) throw new Exception("Failed to fetch questions");
                     // update: true turns the write into an upsert, so running the fetch again
                     // replaces stored questions instead of adding duplicates.

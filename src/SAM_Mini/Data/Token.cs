@@ -1,6 +1,5 @@
 using System;
 using Realms;
-using Realms.Schema;
 using System.Runtime.CompilerServices;
 using System.Text.Json.Serialization;
 

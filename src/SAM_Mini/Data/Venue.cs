@@ -1,5 +1,4 @@
 using Realms;
-using Realms.Schema;
 using System.Runtime.CompilerServices;
 using System.Text.Json.Serialization;
 

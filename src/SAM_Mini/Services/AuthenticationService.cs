@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using SAM_Mini.Components.Pages;
 using SAM_Mini.Data;
 using LORRITRO.Data.Authentication;
-using LORRITRO.Repository.Tables;
 
 namespace SAM_Mini.Services
 {
@@ -15,7 +14,7 @@ namespace SAM_Mini.Services
         /// <summary>
         /// Credentials are posted as JSON to this address by Login.
         /// </summary>
-        internal string loginURL = $"https://auth.example/api/auth/login";
+        internal string loginURL = ApiAddress.Of("https://auth.example/api/auth/login");
         internal static bool IsEmailValid(string email)
         {
 

@@ -12,11 +12,11 @@ namespace SAM_Mini.Services
     internal class ChecklistService
     {
 
-        public string getChecklistURL = $"https://checklist.example/api/OrderChecklist/GetChecklist";
-        public string getLinksURL = $"https://checklist.example/api/OrderChecklist/GetCatererLinks";
-        public string sendNotReceivedURL = $"https://checklist.example/api/OrderChecklist/SendNotReceived";
+        public string getChecklistURL = ApiAddress.Of("https://checklist.example/api/OrderChecklist/GetChecklist");
+        public string getLinksURL = ApiAddress.Of("https://checklist.example/api/OrderChecklist/GetCatererLinks");
+        public string sendNotReceivedURL = ApiAddress.Of("https://checklist.example/api/OrderChecklist/SendNotReceived");
 
-        public string addChecklistURL = $"https://checklist.example/api/OrderChecklist/SaveChecklist";
+        public string addChecklistURL = ApiAddress.Of("https://checklist.example/api/OrderChecklist/SaveChecklist");
 
         /// <summary>
         /// Online, the server list is fetched but any stored rows with the same OrderID win, so

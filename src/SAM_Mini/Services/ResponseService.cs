@@ -14,11 +14,11 @@ class ResponseService
     [Inject]
     NavigationManager navigationManager { get; set; }
     
-    internal string getResponsesURL = "https://backend.example/api/FacilitatorResponse/GetAllResponses";
-    internal string saveResponseURL = "https://backend.example/api/FacilitatorResponse/SaveResponse";
-    internal string saveResponseListURL = "https://backend.example/api/FacilitatorResponse/SaveResponsesList";
-    internal string postUploadPhotoURL = "https://backend.example/api/FacilitatorResponse/UploadPhoto";
-    internal string getVenuesURL = "https://backend.example/api/Venue/GetAllVenues";
+    internal string getResponsesURL = ApiAddress.Of("https://backend.example/api/FacilitatorResponse/GetAllResponses");
+    internal string saveResponseURL = ApiAddress.Of("https://backend.example/api/FacilitatorResponse/SaveResponse");
+    internal string saveResponseListURL = ApiAddress.Of("https://backend.example/api/FacilitatorResponse/SaveResponsesList");
+    internal string postUploadPhotoURL = ApiAddress.Of("https://backend.example/api/FacilitatorResponse/UploadPhoto");
+    internal string getVenuesURL = ApiAddress.Of("https://backend.example/api/Venue/GetAllVenues");
     private readonly HttpClient _httpClient = new HttpClient();
 
 

@@ -10,13 +10,13 @@ namespace SAM_Mini.Services
     /// </summary>
     class SubUserService
     {
-        public string getFacilitatorSubUsersURL = "https://api.portal.example/api/FacilitatorSubUser/GetFacilitatorSubUsers";
-        public string checkFacilitatorAccessURL = "https://api.portal.example/api/SubUser/CheckFacilitatorSubUserAccess";
-        public string getCatererSubUsersURL = "https://api.portal.example/api/SubUser/GetCatererSubUsers";
-        public string checkCatererAccessURL = "https://api.portal.example/api/SubUser/CheckCatererSubUserAccess";
-        public string getAssignedSuitesURL = "https://api.portal.example/api/SubUser/GetAssignedSuites";
-        public string getAssignedVenuesURL = "https://api.portal.example/api/SubUser/GetAssignedVenues";
-        public string checkRoleURL = "https://api.portal.example/api/SubUser/CheckSubUserRole";
+        public string getFacilitatorSubUsersURL = ApiAddress.Of("https://api.portal.example/api/FacilitatorSubUser/GetFacilitatorSubUsers");
+        public string checkFacilitatorAccessURL = ApiAddress.Of("https://api.portal.example/api/SubUser/CheckFacilitatorSubUserAccess");
+        public string getCatererSubUsersURL = ApiAddress.Of("https://api.portal.example/api/SubUser/GetCatererSubUsers");
+        public string checkCatererAccessURL = ApiAddress.Of("https://api.portal.example/api/SubUser/CheckCatererSubUserAccess");
+        public string getAssignedSuitesURL = ApiAddress.Of("https://api.portal.example/api/SubUser/GetAssignedSuites");
+        public string getAssignedVenuesURL = ApiAddress.Of("https://api.portal.example/api/SubUser/GetAssignedVenues");
+        public string checkRoleURL = ApiAddress.Of("https://api.portal.example/api/SubUser/CheckSubUserRole");
 
         public async Task<string> GetUserRole(string username)
         {
