@@ -1,0 +1,38 @@
+using Android;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui.Networking;
+using SAM_Mini.Server;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SAM_Mini.Tests;
+
+/// <summary>
+/// Each test gets a fresh phone (its own folders, so its own Realm file) and the app built as
+/// MauiProgram builds it, against the server stand-in started once on a free loopback port.
+/// </summary>
+public static class TestPhone
+{
+    private static readonly Lazy<Store> StartedServer = new(() =>
+    {
+        var server = ServerStandIn.Create(["--urls", "http://127.0.0.1:0"]);
+        server.StartAsync().GetAwaiter().GetResult();
+        Environment.SetEnvironmentVariable("SAM_MINI_API", server.Urls.First());
+        return server.Services.GetRequiredService<Store>();
+    });
+
+    public static Store Server => StartedServer.Value;
+
+    public static string Device { get; private set; } = "";
+
+    public static IServiceProvider NewApp(NetworkAccess network = NetworkAccess.Internet)
+    {
+        _ = Server;
+        Device = Directory.CreateTempSubdirectory("sam-mini-device").FullName;
+        Phone.Start(Device, Path.Combine(Device, "gallery"));
+        Phone.NetworkAccess = network;
+        return MauiProgram.CreateMauiApp().Services;
+    }
+}
