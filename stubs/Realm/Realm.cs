@@ -22,8 +22,8 @@ public class RealmConfiguration
 {
     public static RealmConfiguration DefaultConfiguration { get; set; } = new RealmConfiguration();
 
-    /// <summary>default.realm in the personal folder, as Realm does.</summary>
-    public string DatabasePath { get; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "default.realm");
+    /// <summary>default.realm in the personal folder (HOME, the files folder on the phone), as Realm does.</summary>
+    public string DatabasePath { get; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "default.realm");
 
     public ulong SchemaVersion { get; set; }
 }

@@ -12,8 +12,8 @@ public class AuthenticationTests
     {
         var auth = TestPhone.NewApp().GetRequiredService<AuthenticationService>();
 
-        var token = await auth.Login(new LoginDetails { Email = "facilitator@sam.example", Password = "Passw0rd!" });
-        var failed = await auth.Login(new LoginDetails { Email = "facilitator@sam.example", Password = "Wrong0!" });
+        var token = await auth.Login(new LoginDetails { Email = "facilitator@example.com", Password = "Passw0rd!" });
+        var failed = await auth.Login(new LoginDetails { Email = "facilitator@example.com", Password = "Wrong0!" });
 
         Assert.False(string.IsNullOrEmpty(token.AccessToken));
         Assert.Null(failed.AccessToken);

@@ -270,7 +270,7 @@ namespace SAM_Mini.Components
                     Response = ""
                 });
             }
-            GetSuites();
+            await GetSuites();
             await base.OnInitializedAsync();
         }
 

@@ -18,6 +18,7 @@ namespace SAM_Mini.Components
     /// Dashboard page: the facilitator picks one of their assigned suites, answers that suite's
     /// questions in a form, and gets a timed confirmation once the form saves.
     /// </summary>
+    [Route("/Dashboard")]
     public class SuiteSelection : ComponentBase
     {
         [Inject]
@@ -116,6 +117,7 @@ namespace SAM_Mini.Components
             builder.CloseElement();
             builder.AddMarkupContent(26, "\r\n\r\n\r\n");
             builder.AddMarkupContent(27, "<style>\r\n\t.headerContainer {\r\n\t\tposition: absolute;\r\n\t\ttop: 0px;\r\n\t\tleft: 0px;\r\n\t\tdisplay: flex;\r\n\t\tjustify-content: space-between;\r\n\t\twidth: 100%;\r\n\t\tmargin: 0px;\r\n\t\tmargin-bottom: 30px;\r\n\t\tpadding: 20px;\r\n\t\tpadding-bottom: 10px;\r\n\t\tbackground-color: #2b455c;\r\n\t}\r\n\r\n\th1 {\r\n\t\tfont-size: 25pt;\r\n\t\tfont-weight: bold;\r\n\t}\r\n\r\n\timg {\r\n\t\tposition: absolute;\r\n\t\ttop: 23px;\r\n\t\tright: 0px;\r\n\t\tmax-height: 120px;\r\n\t\tmax-width: 150px;\r\n\t\tmargin-left: 50px;\r\n\t\tmargin-top: -17px;\r\n\t}\r\n\r\n\t.selectButtonDiv {\r\n\t\theight: 70vh;\r\n\t}\r\n\r\n\t.selectButton {\r\n\t\tpadding-left: 20px;\r\n\t\ttext-align: left;\r\n\t\tbackground-color: #ddd;\r\n\t\tcolor: black;\r\n\t}\r\n\r\n\tbutton {\r\n\t\theight: 60px;\r\n\t\tborder-radius: 8px;\r\n\t\tbackground-color: #2b455c;\r\n\t\tborder: 0px;\r\n\t\tcolor: #ddd;\r\n\t}\r\n\r\n\t.popup {\r\n\t\tposition: fixed;\r\n\t\tbottom: 0px;\r\n\t\twidth: 101%;\r\n\t\tz-index: 2;\r\n\t\tmargin: 0px;\r\n\t\tmargin-left: -25px;\r\n\t\tbackground-color: #ddd;\r\n\t\tcolor: black;\r\n\t}\r\n\r\n\t.popup div {\r\n\t\tmargin-top: 10px;\r\n\t\tmargin-bottom: 10px;\r\n\t\tpadding: 5px 0px 5px 20px;\r\n\t}\r\n\r\n\t.alert-container {\r\n\t\tposition: fixed;\r\n\t\ttop: 60px;\r\n\t\tleft: 50%;\r\n\t\tbackground-color: green;\r\n\t\ttransform: translateX(-50%);\r\n\t\tz-index: 1000;\r\n\t\theight: 100px;\r\n\t\twidth: 80%;\r\n\t\tcolor: white;\r\n\t\tborder-radius: 10px;\r\n\t\tpadding-top: 20px !important;\r\n\t}\r\n\r\n\t.alert {\r\n\t\tdisplay: flex;\r\n\t\talign-items: center;\r\n\t\tjustify-content: space-between;\r\n\t\theight: 75px;\r\n\t}\r\n\r\n\t.close {\r\n\t\tbackground: transparent;\r\n\t\tborder: none;\r\n\t\tfont-size: 2rem;\r\n\t\tcursor: pointer;\r\n\t\tmargin-left: 1rem;\r\n\t\tmargin-top: -20px;\r\n\t}\r\n</style>");
+            builder.AddMarkupContent(28, "<a class=\"pageLink\" href=\"/Summary\">Summary</a>");
         }
 
         /// <summary>

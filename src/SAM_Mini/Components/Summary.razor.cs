@@ -10,6 +10,7 @@ namespace SAM_Mini.Components
     /// Read-only list of every stored response, newest first, each shown with its question text,
     /// answer, notes and upload status.
     /// </summary>
+    [Route("/Summary")]
     public class Summary : ComponentBase
     {
         private List<CompleteResponse> CompletedResponses = new();
@@ -90,6 +91,7 @@ namespace SAM_Mini.Components
             builder.CloseElement();
             builder.AddMarkupContent(35, "\r\n\r\n\r\n");
             builder.AddMarkupContent(36, "<style>\r\n\tdiv {\r\n\t\tfont-size: 11pt;\r\n\t}\r\n\r\n\t.headerContainer {\r\n\t\tposition: absolute;\r\n\t\ttop: 0px;\r\n\t\tleft: 0px;\r\n\t\tdisplay: flex;\r\n\t\tjustify-content: space-between;\r\n\t\twidth: 100%;\r\n\t\tmargin: 0px;\r\n\t\tmargin-bottom: 30px;\r\n\t\tpadding: 20px;\r\n\t\tpadding-bottom: 10px;\r\n\t\tbackground-color: #2b455c;\r\n\t}\r\n\r\n\th1 {\r\n\t\tfont-size: 25pt;\r\n\t\tfont-weight: bold;\r\n\t}\r\n\r\n\th2 {\r\n\t\tmargin-bottom: 10px;\r\n\t\tfont-weight: bold;\r\n\t}\r\n\r\n\tp {\r\n\t\tmargin: 0px;\r\n\t}\r\n\r\n\timg {\r\n\t\tposition: absolute;\r\n\t\ttop: 23px;\r\n\t\tright: 0px;\r\n\t\tmax-height: 120px;\r\n\t\tmax-width: 150px;\r\n\t\tmargin-top: -17px;\r\n\t}\r\n\r\n\t.row {\r\n\t\theight: 65px;\r\n\t}\r\n\r\n\t.suiteItem {\r\n\t\tmargin-top: 20px;\r\n\t\tpadding: 10px;\r\n\t\tpadding-bottom: 0px;\r\n\t\tborder-radius: 10px;\r\n\t\tbackground-color: #ddd;\r\n\t\tcolor: #222;\r\n\t}\r\n\r\n\t.suiteItemRow1 {\r\n\t\t\r\n\t}\r\n\r\n\t.suiteItemRow2 {\r\n\t\t\r\n\t}\r\n\r\n\t.summaryLabel {\r\n\t\tfont-size: 12pt;\r\n\t\tcolor: #41678a;\r\n\t}\r\n</style>");
+            builder.AddMarkupContent(37, "<a class=\"pageLink\" href=\"/Dashboard\">Dashboard</a>");
         }
 
         protected override async Task OnInitializedAsync()
