@@ -76,7 +76,7 @@ public sealed class Realm
         lock (_rows)
         {
             var rows = Rows(obj.GetType());
-            var key = obj.GetType().GetProperties().FirstOrDefault(p => p.IsDefined(typeof(PrimaryKeyAttribute)));
+            var key = Stored(obj.GetType()).FirstOrDefault(p => p.IsDefined(typeof(PrimaryKeyAttribute)));
             var index = key == null ? -1 : rows.FindIndex(r => Equals(key.GetValue(r), key.GetValue(obj)));
             if (index < 0)
                 rows.Add(obj);
