@@ -145,6 +145,13 @@ namespace SAM_Mini.Services
 
                  
                 links = await response.Content.ReadFromJsonAsync<List<CatererLinks>>();
+
+                // Stored for the offline branch below.
+                Realm realm = Realm.GetInstance();
+                realm.Write(() =>
+                {
+                    realm.Add(links, update: true);
+                });
             }
             else
             {
