@@ -81,7 +81,16 @@ namespace Microsoft.Maui
             Services = CreateMauiApp().Services;
             IPlatformApplication.Current = this;
             Application = Services.GetRequiredService<IApplication>();
+            var handler = new PhoneApplicationHandler();
+            handler.SetMauiContext(new MauiContext(Services));
+            Application.Handler = handler;
         }
+    }
+
+    /// <summary>The application's handler; its context gives the app's services, animations among them.</summary>
+    internal sealed class PhoneApplicationHandler : Microsoft.Maui.Handlers.ApplicationHandler
+    {
+        protected override object CreatePlatformElement() => new object();
     }
 
     public class MauiAppCompatActivity
