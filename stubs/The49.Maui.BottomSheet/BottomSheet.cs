@@ -15,8 +15,12 @@ public class BottomSheet : ContentView
 
     public IList<Detent> Detents { get; } = new List<Detent>();
 
+    /// <summary>Raised as a sheet is shown, so a test can see which.</summary>
+    public static event EventHandler? Showing;
+
     public async Task ShowAsync()
     {
+        Showing?.Invoke(this, EventArgs.Empty);
         foreach (var webView in this.GetVisualTreeDescendants().OfType<BlazorWebView>())
             await webView.Show("http://127.0.0.1:0/");
     }

@@ -16,7 +16,6 @@ public class StartTests
     public async Task ThePhoneStartsTheAppOnItsLoginScreen()
     {
         TestPhone.NewApp();
-        Environment.SetEnvironmentVariable("SAM_MINI_SCREEN", "http://127.0.0.1:0/");
 
         var screen = await Phone.Launch(typeof(MauiProgram).Assembly).Screen!;
 

@@ -1,4 +1,5 @@
 using Android;
+using Bunit;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Networking;
@@ -20,6 +21,7 @@ public static class TestPhone
         var server = ServerStandIn.Create(["--urls", "http://127.0.0.1:0"]);
         server.StartAsync().GetAwaiter().GetResult();
         Environment.SetEnvironmentVariable("SAM_MINI_API", server.Urls.First());
+        Environment.SetEnvironmentVariable("SAM_MINI_SCREEN", "http://127.0.0.1:0/");
         return server.Services.GetRequiredService<Store>();
     });
 
@@ -34,5 +36,13 @@ public static class TestPhone
         Phone.Start(Device, Path.Combine(Device, "gallery"));
         Phone.NetworkAccess = network;
         return MauiProgram.CreateMauiApp().Services;
+    }
+
+    /// <summary>A component context whose services are the new app's.</summary>
+    public static BunitContext NewContext(NetworkAccess network = NetworkAccess.Internet)
+    {
+        var context = new BunitContext();
+        context.Services.AddFallbackServiceProvider(NewApp(network));
+        return context;
     }
 }

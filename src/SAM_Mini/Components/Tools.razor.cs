@@ -18,6 +18,9 @@ public class DropdownSelector : ComponentBase   {
 
     [Parameter]
     public EventCallback<ELSAVO_Venues> OnOptionSelected { get; set; }
+
+    [Parameter]
+    public RenderFragment? ChildContent { get; set; }
     protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
     {
         __builder.OpenElement(0, "div");
@@ -34,6 +37,7 @@ public class DropdownSelector : ComponentBase   {
             __builder.AddContent(5, venue.Name);
             __builder.CloseElement();
         }
+        __builder.AddContent(8, ChildContent);
         __builder.CloseElement();
 
         // Whitespace only, keeping the style block's own sequence number.
