@@ -38,6 +38,31 @@ public static class TestPhone
         return MauiProgram.CreateMauiApp().Services;
     }
 
+    /// <summary>Retries the assertion for up to five seconds, for work the app does in the background.</summary>
+    public static T Eventually<T>(Func<T> assertion)
+    {
+        for (var tries = 0; ; tries++)
+        {
+            try
+            {
+                return assertion();
+            }
+            catch (Exception) when (tries < 50)
+            {
+                Thread.Sleep(100);
+            }
+        }
+    }
+
+    public static void Eventually(Action assertion) => Eventually(() => { assertion(); return 0; });
+
+    /// <summary>Waits for the assertion to hold, then for the renderer to finish what it is doing.</summary>
+    public static void WaitUntil<T>(this IRenderedComponent<T> component, Action assertion) where T : Microsoft.AspNetCore.Components.IComponent
+    {
+        component.WaitForAssertion(assertion);
+        component.InvokeAsync(() => { }).Wait();
+    }
+
     /// <summary>A component context whose services are the new app's.</summary>
     public static BunitContext NewContext(NetworkAccess network = NetworkAccess.Internet)
     {
