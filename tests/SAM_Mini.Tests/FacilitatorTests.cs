@@ -68,10 +68,13 @@ public class FacilitatorTests
         Pick(dashboard, "North Stand");
         dashboard.WaitUntil(() => Assert.Equal(2, dashboard.FindAll("select")[0].Children.Length));
 
-        dashboard.FindAll("select")[0].Change("12");
-        dashboard.FindAll("select")[1].Change("Yes");
-        dashboard.FindAll("select")[2].Change("No");
-        Click(dashboard, "Save");
+        dashboard.InvokeAsync(() =>
+        {
+            dashboard.FindAll("select")[0].Change("12");
+            dashboard.FindAll("select")[1].Change("Yes");
+            dashboard.FindAll("select")[2].Change("No");
+            Click(dashboard, "Save");
+        }).Wait();
 
         Assert.Contains("Response has been saved successfully.", dashboard.Find(".alert").TextContent);
         TestPhone.Eventually(() => Assert.Equal(["Synced", "Synced"], Stored().Select(r => r.status)));
@@ -89,7 +92,7 @@ public class FacilitatorTests
 
         Click(dashboard, "Cancel");
 
-        Assert.Empty(dashboard.FindAll("h2"));
+        dashboard.WaitUntil(() => Assert.Empty(dashboard.FindAll("h2")));
         Assert.Contains("Please select a suite.", dashboard.Markup);
         Assert.Empty(Stored());
     }
@@ -107,11 +110,14 @@ public class FacilitatorTests
         var form = context.Render<QuestionForm>(parameters => parameters.Add(p => p.inQuestions, [question]));
         form.WaitUntil(() => Assert.Equal(2, form.FindAll("select")[0].Children.Length));
 
-        if (suite != "")
-            form.FindAll("select")[0].Change(suite);
-        form.FindAll("select")[1].Change(answer);
-        form.Find("input[type=text]").Change(notes);
-        Click(form, "Save");
+        form.InvokeAsync(() =>
+        {
+            if (suite != "")
+                form.FindAll("select")[0].Change(suite);
+            form.FindAll("select")[1].Change(answer);
+            form.Find("input[type=text]").Change(notes);
+            Click(form, "Save");
+        }).Wait();
 
         Assert.Equal(message, form.Find(".errorAlert p").TextContent);
         Assert.Empty(Stored());
@@ -132,10 +138,13 @@ public class FacilitatorTests
         var form = context.Render<QuestionForm>(parameters => parameters.Add(p => p.inQuestions, [question]));
         form.WaitUntil(() => Assert.Equal(2, form.FindAll("select")[0].Children.Length));
 
-        form.FindAll("select")[0].Change("11");
-        form.FindAll("select")[1].Change("No");
-        Click(form, "Upload Picture");
-        form.FindAll(".dropdown-item").Single(item => item.TextContent == "Gallery").Click();
+        form.InvokeAsync(() =>
+        {
+            form.FindAll("select")[0].Change("11");
+            form.FindAll("select")[1].Change("No");
+            Click(form, "Upload Picture");
+            form.FindAll(".dropdown-item").Single(item => item.TextContent == "Gallery").Click();
+        }).Wait();
         form.WaitUntil(() => Assert.Contains(form.FindAll("button"), b => b.TextContent == "Upload Picture"));
         Click(form, "Save");
 
