@@ -26,6 +26,15 @@ public class FacilitatorTests
         dashboard.FindAll(".dropdown-item").Single(item => item.TextContent == venue).Click();
     }
 
+    /// <summary>The Dashboard with North Stand's form open and its suites loaded.</summary>
+    private static IRenderedComponent<SuiteSelection> OpenForm(BunitContext context)
+    {
+        var dashboard = OpenDashboard(context);
+        Pick(dashboard, "North Stand");
+        dashboard.WaitUntil(() => Assert.Equal(2, dashboard.FindAll("select")[0].Children.Length));
+        return dashboard;
+    }
+
     private static void Click<T>(IRenderedComponent<T> component, string button) where T : Microsoft.AspNetCore.Components.IComponent =>
         component.FindAll("button").First(b => b.TextContent == button).Click();
 
@@ -64,9 +73,7 @@ public class FacilitatorTests
     public void AnsweredFormIsSavedToTheServerAndStoredSynced()
     {
         using var context = TestPhone.NewContext();
-        var dashboard = OpenDashboard(context);
-        Pick(dashboard, "North Stand");
-        dashboard.WaitUntil(() => Assert.Equal(2, dashboard.FindAll("select")[0].Children.Length));
+        var dashboard = OpenForm(context);
 
         dashboard.InvokeAsync(() =>
         {
@@ -86,9 +93,7 @@ public class FacilitatorTests
     public void CancelClosesTheForm()
     {
         using var context = TestPhone.NewContext();
-        var dashboard = OpenDashboard(context);
-        Pick(dashboard, "North Stand");
-        dashboard.WaitUntil(() => Assert.Equal(2, dashboard.FindAll("select")[0].Children.Length));
+        var dashboard = OpenForm(context);
 
         Click(dashboard, "Cancel");
 
