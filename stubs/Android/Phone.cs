@@ -92,7 +92,13 @@ namespace Android
 
         public override void Post(SendOrPostCallback d, object? state) => Dispatch(() => d(state));
 
-        public override void Send(SendOrPostCallback d, object? state) => Run(() => { d(state); return 0; });
+        public override void Send(SendOrPostCallback d, object? state)
+        {
+            if (IsDispatchRequired)
+                Run(() => { d(state); return 0; });
+            else
+                d(state);
+        }
     }
 
     internal sealed class PhoneNetwork : IConnectivity
