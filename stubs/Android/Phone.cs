@@ -1,9 +1,13 @@
 // Stand-in for what an Android phone gives a MAUI app, which can't run here: one main thread
 // (MAUI's dispatcher, and the SynchronizationContext that async code returns to), the network
-// state, the media picker's gallery and the app's folders. Launch starts the app as Android does.
+// state, the media picker's gallery and camera, the app's folders, reading a picked file and the
+// user's answer to a permission request (MAUI's plain net10.0 build has neither, so Harmony patches
+// them in). Launch starts the app as Android does.
 using System.Collections.Concurrent;
 using System.Reflection;
+using HarmonyLib;
 using Microsoft.Maui;
+using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Dispatching;
 using Microsoft.Maui.Media;
 using Microsoft.Maui.Networking;
@@ -24,8 +28,11 @@ namespace Android
             set => Network.NetworkAccess = value;
         }
 
+        /// <summary>What the user answers when the app checks or asks for a permission.</summary>
+        public static PermissionStatus Permission { get; set; } = PermissionStatus.Granted;
+
         /// <summary>The app's folders are under the device folder; Realm's default file lands in files/, as on the phone.</summary>
-        public static void Start(string deviceFolder, string galleryFolder)
+        public static void Start(string deviceFolder, string galleryFolder, string cameraFolder)
         {
             var files = Directory.CreateDirectory(Path.Combine(deviceFolder, "files")).FullName;
             var cache = Directory.CreateDirectory(Path.Combine(deviceFolder, "cache")).FullName;
@@ -33,7 +40,26 @@ namespace Android
             DispatcherProvider.SetCurrent(Main);
             Set(typeof(Connectivity), "SetCurrent", Network);
             Set(typeof(FileSystem), "SetCurrent", new PhoneFolders(files, cache));
-            Set(typeof(MediaPicker), "SetDefault", new Gallery(Directory.CreateDirectory(galleryFolder).FullName));
+            Set(typeof(MediaPicker), "SetDefault", new Gallery(Directory.CreateDirectory(galleryFolder).FullName, Directory.CreateDirectory(cameraFolder).FullName));
+            if (!Harmony.HasAnyPatches(nameof(Phone)))
+            {
+                var harmony = new Harmony(nameof(Phone));
+                foreach (var name in new[] { "CheckStatusAsync", "RequestAsync" })
+                    harmony.Patch(typeof(Permissions.BasePlatformPermission).GetMethod(name), prefix: new HarmonyMethod(AnswerPermission));
+                harmony.Patch(AccessTools.Method(typeof(FileBase), "PlatformOpenReadAsync"), prefix: new HarmonyMethod(OpenRead));
+            }
+        }
+
+        private static bool OpenRead(FileBase __instance, ref Task<Stream> __result)
+        {
+            __result = Task.FromResult<Stream>(File.OpenRead(__instance.FullPath));
+            return false;
+        }
+
+        private static bool AnswerPermission(ref Task<PermissionStatus> __result)
+        {
+            __result = Task.FromResult(Permission);
+            return false;
         }
 
         /// <summary>Creates the [Application] class and then the main launcher [Activity], on the main thread.</summary>
@@ -121,24 +147,27 @@ namespace Android
         public Task<bool> AppPackageFileExistsAsync(string filename) => Task.FromResult(File.Exists(Path.Combine(AppContext.BaseDirectory, filename)));
     }
 
-    /// <summary>Picking a photo gives the newest image in the gallery folder, or null when it has none.</summary>
-    internal sealed class Gallery(string folder) : IMediaPicker
+    /// <summary>Picking a photo gives the newest image in the gallery folder, taking one the newest in the
+    /// camera folder; either is null when the folder has none, as when the user cancels.</summary>
+    internal sealed class Gallery(string folder, string camera) : IMediaPicker
     {
         private static readonly string[] Images = [".jpg", ".jpeg", ".png", ".gif", ".webp"];
 
-        public bool IsCaptureSupported => false;
+        public bool IsCaptureSupported => true;
 
-        public Task<FileResult?> PickPhotoAsync(MediaPickerOptions? options = null) => Task.FromResult(
-            new DirectoryInfo(folder).GetFiles().Where(f => Images.Contains(f.Extension.ToLowerInvariant())).OrderByDescending(f => f.LastWriteTimeUtc).Select(f => new FileResult(f.FullName)).FirstOrDefault());
+        public Task<FileResult?> PickPhotoAsync(MediaPickerOptions? options = null) => Newest(folder);
 
         public Task<List<FileResult>> PickPhotosAsync(MediaPickerOptions? options = null) => throw new NotSupportedException();
 
-        public Task<FileResult?> CapturePhotoAsync(MediaPickerOptions? options = null) => throw new NotSupportedException();
+        public Task<FileResult?> CapturePhotoAsync(MediaPickerOptions? options = null) => Newest(camera);
 
         public Task<FileResult?> PickVideoAsync(MediaPickerOptions? options = null) => throw new NotSupportedException();
 
         public Task<List<FileResult>> PickVideosAsync(MediaPickerOptions? options = null) => throw new NotSupportedException();
 
         public Task<FileResult?> CaptureVideoAsync(MediaPickerOptions? options = null) => throw new NotSupportedException();
+
+        private static Task<FileResult?> Newest(string images) => Task.FromResult(
+            new DirectoryInfo(images).GetFiles().Where(f => Images.Contains(f.Extension.ToLowerInvariant())).OrderByDescending(f => f.LastWriteTimeUtc).Select(f => new FileResult(f.FullName)).FirstOrDefault());
     }
 }

@@ -6,7 +6,8 @@ using Android;
 using Microsoft.Maui.Networking;
 
 var device = Environment.GetEnvironmentVariable("SAM_MINI_DEVICE") ?? "device";
-Phone.Start(device, Environment.GetEnvironmentVariable("SAM_MINI_GALLERY") ?? Path.Combine(device, "gallery"));
+Phone.Start(device, Environment.GetEnvironmentVariable("SAM_MINI_GALLERY") ?? Path.Combine(device, "gallery"),
+    Environment.GetEnvironmentVariable("SAM_MINI_CAMERA") ?? Path.Combine(device, "camera"));
 using var interrupt = PosixSignalRegistration.Create(PosixSignal.SIGINT, _ => Environment.Exit(130));
 using var terminate = PosixSignalRegistration.Create(PosixSignal.SIGTERM, _ => Environment.Exit(143));
 var activity = Phone.Launch(typeof(SAM_Mini.MauiProgram).Assembly);

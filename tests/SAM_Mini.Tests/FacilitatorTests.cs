@@ -1,6 +1,7 @@
 using Android;
 using Bunit;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Networking;
 using Realms;
 using SAM_Mini.Components;
@@ -128,13 +129,9 @@ public class FacilitatorTests
         Assert.Empty(Stored());
     }
 
-    [Theory]
-    [InlineData(NetworkAccess.Internet)]
-    [InlineData(NetworkAccess.None)]
-    public void AGalleryPhotoIsUploadedOnlineAndMarkedOffline(NetworkAccess network)
+    /// <summary>A form for suite 11 whose question, answered No, asks for a photo; the photo is taken with the option.</summary>
+    private static IRenderedComponent<QuestionForm> TakePhoto(BunitContext context, NetworkAccess network, string option)
     {
-        using var context = TestPhone.NewContext(network);
-        File.WriteAllBytes(Path.Combine(TestPhone.Device, "gallery", "suite.png"), [1, 2, 3]);
         context.Services.GetRequiredService<SubUserService>().SaveUserID("fac-001");
         Phone.NetworkAccess = NetworkAccess.Internet;
         context.Services.GetRequiredService<SubUserService>().GetAssignedSuites("fac-001").Wait();
@@ -148,17 +145,45 @@ public class FacilitatorTests
             form.FindAll("select")[0].Change("11");
             form.FindAll("select")[1].Change("No");
             Click(form, "Upload Picture");
-            form.FindAll(".dropdown-item").Single(item => item.TextContent == "Gallery").Click();
+            form.FindAll(".dropdown-item").Single(item => item.TextContent == option).Click();
         }).Wait();
         form.WaitUntil(() => Assert.Contains(form.FindAll("button"), b => b.TextContent == "Upload Picture"));
+        return form;
+    }
+
+    [Theory]
+    [InlineData("Gallery", "gallery", "files", NetworkAccess.Internet)]
+    [InlineData("Gallery", "gallery", "files", NetworkAccess.None)]
+    [InlineData("Camera", "camera", "cache", NetworkAccess.Internet)]
+    [InlineData("Camera", "camera", "cache", NetworkAccess.None)]
+    public void APhotoIsUploadedOnlineAndMarkedOffline(string option, string folder, string copiedTo, NetworkAccess network)
+    {
+        using var context = TestPhone.NewContext(network);
+        File.WriteAllBytes(Path.Combine(TestPhone.Device, folder, "suite.png"), [1, 2, 3]);
+        var form = TakePhoto(context, network, option);
+
         Click(form, "Save");
 
         var photo = TestPhone.Eventually(() => Assert.Single(Stored())).Response.PhotoURL;
-        Assert.True(File.Exists(Path.Combine(TestPhone.Device, "files", "suite.png")));
+        Assert.True(File.Exists(Path.Combine(TestPhone.Device, copiedTo, "suite.png")));
         if (network == NetworkAccess.None)
             Assert.Equal("/", photo);
         else
             Assert.Equal([1, 2, 3], new HttpClient().GetByteArrayAsync(photo).Result);
+    }
+
+    [Fact]
+    public void TheCameraDeniedTakesNoPhotoAndLeavesTheFormUsable()
+    {
+        using var context = TestPhone.NewContext();
+        File.WriteAllBytes(Path.Combine(TestPhone.Device, "camera", "suite.png"), [1, 2, 3]);
+        Phone.Permission = PermissionStatus.Denied;
+        var form = TakePhoto(context, NetworkAccess.Internet, "Camera");
+
+        form.InvokeAsync(() => Click(form, "Save")).Wait();
+
+        Assert.Equal("Please add a photo for all questions where prompted.", form.Find(".errorAlert p").TextContent);
+        Assert.False(File.Exists(Path.Combine(TestPhone.Device, "cache", "suite.png")));
     }
 
     [Fact]

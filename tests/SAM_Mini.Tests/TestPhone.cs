@@ -2,6 +2,8 @@ using Android;
 using Bunit;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui.ApplicationModel;
+using Microsoft.Maui.Dispatching;
 using Microsoft.Maui.Networking;
 using SAM_Mini.Server;
 using Xunit;
@@ -33,8 +35,9 @@ public static class TestPhone
     {
         _ = Server;
         Device = Directory.CreateTempSubdirectory("sam-mini-device").FullName;
-        Phone.Start(Device, Path.Combine(Device, "gallery"));
+        Phone.Start(Device, Path.Combine(Device, "gallery"), Path.Combine(Device, "camera"));
         Phone.NetworkAccess = network;
+        Phone.Permission = PermissionStatus.Granted;
         return MauiProgram.CreateMauiApp().Services;
     }
 
@@ -67,7 +70,24 @@ public static class TestPhone
     public static BunitContext NewContext(NetworkAccess network = NetworkAccess.Internet)
     {
         var context = new BunitContext();
+        context.Services.AddSingleton<IDispatcher>(new RendererThread(context));
         context.Services.AddFallbackServiceProvider(NewApp(network));
         return context;
+    }
+
+    /// <summary>MAUI's dispatcher as components find it: on the phone the renderer runs on the main thread, here on bunit's.</summary>
+    private sealed class RendererThread(BunitContext context) : IDispatcher
+    {
+        public bool IsDispatchRequired => !context.Renderer.Dispatcher.CheckAccess();
+
+        public bool Dispatch(Action action)
+        {
+            context.Renderer.Dispatcher.InvokeAsync(action);
+            return true;
+        }
+
+        public bool DispatchDelayed(TimeSpan delay, Action action) => throw new NotSupportedException();
+
+        public IDispatcherTimer CreateTimer() => throw new NotSupportedException();
     }
 }
