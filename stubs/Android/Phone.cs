@@ -147,8 +147,8 @@ namespace Android
         public Task<bool> AppPackageFileExistsAsync(string filename) => Task.FromResult(File.Exists(Path.Combine(AppContext.BaseDirectory, filename)));
     }
 
-    /// <summary>Picking a photo gives the newest image in the gallery folder, taking one the newest in the
-    /// camera folder; either is null when the folder has none, as when the user cancels.</summary>
+    /// <summary>Picking a photo gives the newest image in the gallery folder, taking one the newest image in
+    /// the camera folder; either gives null when its folder has none, as when the user cancels.</summary>
     internal sealed class Gallery(string folder, string camera) : IMediaPicker
     {
         private static readonly string[] Images = [".jpg", ".jpeg", ".png", ".gif", ".webp"];

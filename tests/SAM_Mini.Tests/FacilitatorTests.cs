@@ -130,9 +130,10 @@ public class FacilitatorTests
     }
 
     /// <summary>A form for suite 11 whose question, answered No, asks for a photo; the photo is taken with the option.</summary>
-    private static IRenderedComponent<QuestionForm> TakePhoto(BunitContext context, NetworkAccess network, string option)
+    private static IRenderedComponent<QuestionForm> TakePhoto(BunitContext context, string option)
     {
         context.Services.GetRequiredService<SubUserService>().SaveUserID("fac-001");
+        var network = Phone.NetworkAccess;
         Phone.NetworkAccess = NetworkAccess.Internet;
         context.Services.GetRequiredService<SubUserService>().GetAssignedSuites("fac-001").Wait();
         Phone.NetworkAccess = network;
@@ -160,7 +161,7 @@ public class FacilitatorTests
     {
         using var context = TestPhone.NewContext(network);
         File.WriteAllBytes(Path.Combine(TestPhone.Device, folder, "suite.png"), [1, 2, 3]);
-        var form = TakePhoto(context, network, option);
+        var form = TakePhoto(context, option);
 
         Click(form, "Save");
 
@@ -178,7 +179,7 @@ public class FacilitatorTests
         using var context = TestPhone.NewContext();
         File.WriteAllBytes(Path.Combine(TestPhone.Device, "camera", "suite.png"), [1, 2, 3]);
         Phone.Permission = PermissionStatus.Denied;
-        var form = TakePhoto(context, NetworkAccess.Internet, "Camera");
+        var form = TakePhoto(context, "Camera");
 
         form.InvokeAsync(() => Click(form, "Save")).Wait();
 
