@@ -58,12 +58,13 @@ public class CatererTests
         {
             Click(checklist, "Received", 0);
             Click(checklist, "Not Received", 1);
-            checklist.Find(".checklist-item input").Change("1");
+            checklist.Find(".checklist-item input").Change("");
+            checklist.Find(".checklist-item input").Change("1.5");
             Click(checklist, "Save");
         }).Wait();
 
         checklist.WaitUntil(() => Assert.Contains("error", checklist.Find(".errorAlertContainer").ClassName));
-        Assert.Equal(["Sandwich platter Received 1", "Fruit bowl Not Received Received"], Items(checklist));
+        Assert.Equal(["Sandwich platter Received 1.5", "Fruit bowl Not Received Received"], Items(checklist));
         TestPhone.Eventually(() => Assert.Contains(TestPhone.Server.Read(TestPhone.Server.NotReceived), r => (string)r["ItemName"] == "Fruit bowl"));
         checklist.InvokeAsync(() =>
         {
@@ -73,11 +74,11 @@ public class CatererTests
 
         checklist.WaitUntil(() => Assert.Contains("success", checklist.Find(".errorAlertContainer").ClassName));
         Assert.Empty(Items(checklist));
-        Assert.Contains(TestPhone.Server.Read(TestPhone.Server.SavedChecklists), r => (string)r["ItemName"] == "Sandwich platter" && (float)r["Quantity"] == 1);
+        Assert.Contains(TestPhone.Server.Read(TestPhone.Server.SavedChecklists), r => (string)r["ItemName"] == "Sandwich platter" && (float)r["Quantity"] == 1.5f);
         Assert.Equal([(1, "Received"), (2, "Received")], Realm.GetInstance().All<OrderChecklist>().ToList().Select(r => (r.Id, r.Status)));
 
         SelectSuite(checklist, "Suite A");
-        Assert.Equal(["Sandwich platter Received 1", "Fruit bowl Received 1"], Items(checklist));
+        Assert.Equal(["Sandwich platter Received 1.5", "Fruit bowl Received 1"], Items(checklist));
         SelectSuite(checklist, "Suite B");
         Assert.Equal(3, Realm.GetInstance().All<OrderChecklist>().Single(r => r.ItemName == "Cheese board").Id);
     }
@@ -102,5 +103,10 @@ public class CatererTests
         SelectSuite(checklist, "Suite A");
 
         Assert.Equal(["Tea Not Actioned Received Not Received", "Coffee Not Received Received", "Cake Received 4"], Items(checklist));
+        checklist.InvokeAsync(() => Click(checklist, "Save")).Wait();
+        checklist.WaitUntil(() => Assert.Equal("Please ensure all items are received before saving.", checklist.Find(".errorAlertContainer p").TextContent));
+        Assert.DoesNotContain(TestPhone.Server.Read(TestPhone.Server.NotReceived), r => (string)r["ItemName"] == "Tea");
+        SelectSuite(checklist, "");
+        Assert.Empty(Items(checklist));
     }
 }

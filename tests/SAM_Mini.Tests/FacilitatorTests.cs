@@ -3,6 +3,8 @@ using Bunit;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Networking;
+using System.Net;
+using System.Net.Sockets;
 using Realms;
 using SAM_Mini.Components;
 using SAM_Mini.Data;
@@ -57,28 +59,42 @@ public class FacilitatorTests
         dashboard.WaitUntil(() => Assert.Equal(["Suite A", "Suite B"], dashboard.FindAll("select")[0].Children.Select(o => o.TextContent)));
     }
 
-    [Fact]
-    public void OfflineTheDashboardAsksTheQuestionsCachedOnline()
+    [Theory]
+    [InlineData(NetworkAccess.None)]
+    [InlineData(NetworkAccess.Internet)]
+    public void OfflineOrWhenTheQuestionsCantBeFetchedTheDashboardAsksTheQuestionsCachedOnline(NetworkAccess network)
     {
         using var context = TestPhone.NewContext();
         OpenDashboard(context);
-        Phone.NetworkAccess = NetworkAccess.None;
+        Phone.NetworkAccess = network;
+        var api = Environment.GetEnvironmentVariable("SAM_MINI_API");
+        // The services already hold their addresses; only the question fetch, which reads its address when it runs, fails.
+        Environment.SetEnvironmentVariable("SAM_MINI_API", "http://127.0.0.1:1");
+        try
+        {
+            var dashboard = OpenDashboard(context);
+            Pick(dashboard, "North Stand");
 
-        var dashboard = OpenDashboard(context);
-        Pick(dashboard, "North Stand");
-
-        Assert.Equal(2, dashboard.FindAll("h2").Count);
+            Assert.Equal(2, dashboard.FindAll("h2").Count);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("SAM_MINI_API", api);
+        }
     }
 
-    [Fact]
-    public void AnsweredFormIsSavedToTheServerAndStoredSynced()
+    [Theory]
+    [InlineData("12", 12)]
+    [InlineData("", 11)]
+    public void AnsweredFormIsSavedToTheServerAndStoredSynced(string suite, int saved)
     {
         using var context = TestPhone.NewContext();
         var dashboard = OpenForm(context);
 
         dashboard.InvokeAsync(() =>
         {
-            dashboard.FindAll("select")[0].Change("12");
+            if (suite != "")
+                dashboard.FindAll("select")[0].Change(suite);
             dashboard.FindAll("select")[1].Change("Yes");
             dashboard.FindAll("select")[2].Change("No");
             Click(dashboard, "Save");
@@ -86,8 +102,8 @@ public class FacilitatorTests
 
         Assert.Contains("Response has been saved successfully.", dashboard.Find(".alert").TextContent);
         TestPhone.Eventually(() => Assert.Equal(["Synced", "Synced"], Stored().Select(r => r.status)));
-        Assert.All(Stored(), r => Assert.Equal(12, r.Response.VenueID));
-        Assert.Contains(TestPhone.Server.Read(TestPhone.Server.Responses), r => (string)r["UserID"] == "fac-001" && (int)r["VenueID"] == 12);
+        Assert.All(Stored(), r => Assert.Equal(saved, r.Response.VenueID));
+        Assert.Contains(TestPhone.Server.Read(TestPhone.Server.Responses), r => (string)r["UserID"] == "fac-001" && (int)r["VenueID"] == saved);
     }
 
     [Fact]
@@ -104,17 +120,18 @@ public class FacilitatorTests
     }
 
     [Theory]
-    [InlineData("", "Yes", "noted", "Please select a suite.")]
-    [InlineData("11", "", "", "Please answer all of the questions.")]
-    [InlineData("11", "Yes", "", "Please add notes for all questions where prompted.")]
-    [InlineData("11", "No", "", "Please add a photo for all questions where prompted.")]
-    public void AnIncompleteFormSaysWhatIsMissingAndSavesNothing(string suite, string answer, string notes, string message)
+    [InlineData(3, "", "Yes", "noted", "Please select a suite.")]
+    [InlineData(1, "11", "", "", "Please answer all of the questions.")]
+    [InlineData(1, "11", "Yes", "", "Please add notes for all questions where prompted.")]
+    [InlineData(1, "11", "No", "", "Please add a photo for all questions where prompted.")]
+    public void AnIncompleteFormSaysWhatIsMissingAndSavesNothing(int venue, string suite, string answer, string notes, string message)
     {
         using var context = TestPhone.NewContext();
         context.Services.GetRequiredService<SubUserService>().SaveUserID("fac-001");
-        var question = new FacilitatorQuestion { Id = 1, VenueId = 1, QuestionText = "Is it clean?", YesRequiresNotes = true, NoRequiresPhoto = true };
+        var question = new FacilitatorQuestion { Id = 1, VenueId = venue, QuestionText = "Is it clean?", YesRequiresNotes = true, NoRequiresPhoto = true };
         var form = context.Render<QuestionForm>(parameters => parameters.Add(p => p.inQuestions, [question]));
-        form.WaitUntil(() => Assert.Equal(2, form.FindAll("select")[0].Children.Length));
+        // Venue 3 has none of the user's suites.
+        form.WaitUntil(() => Assert.Equal(venue == 1 ? 2 : 0, form.FindAll("select")[0].Children.Length));
 
         form.InvokeAsync(() =>
         {
@@ -173,13 +190,17 @@ public class FacilitatorTests
             Assert.Equal([1, 2, 3], new HttpClient().GetByteArrayAsync(photo).Result);
     }
 
-    [Fact]
-    public void TheCameraDeniedTakesNoPhotoAndLeavesTheFormUsable()
+    /// <summary>Camera: the permission is denied; Gallery: the upload can't reach the server.</summary>
+    [Theory]
+    [InlineData("Camera", "camera")]
+    [InlineData("Gallery", "gallery")]
+    public void APhotoNotTakenOrNotUploadedLeavesTheFormUsable(string option, string folder)
     {
         using var context = TestPhone.NewContext();
-        File.WriteAllBytes(Path.Combine(TestPhone.Device, "camera", "suite.png"), [1, 2, 3]);
+        File.WriteAllBytes(Path.Combine(TestPhone.Device, folder, "suite.png"), [1, 2, 3]);
         Phone.Permission = PermissionStatus.Denied;
-        var form = TakePhoto(context, "Camera");
+        context.Services.GetRequiredService<ResponseService>().postUploadPhotoURL = "http://127.0.0.1:1/";
+        var form = TakePhoto(context, option);
 
         form.InvokeAsync(() => Click(form, "Save")).Wait();
 
@@ -201,12 +222,35 @@ public class FacilitatorTests
             Stored().OrderBy(r => r.Id).Select(r => (r.Id, r.Response.QuestionID, r.Response.Answer, r.status)));
     }
 
+    [Theory]
+    [InlineData("/api/None")]
+    [InlineData("http://127.0.0.1:1/")]
+    public void ResponsesTheServerDoesNotTakeAreStoredUnsynced(string address)
+    {
+        var responses = TestPhone.NewApp().GetRequiredService<ResponseService>();
+        responses.saveResponseListURL = address.StartsWith('/') ? Environment.GetEnvironmentVariable("SAM_MINI_API") + address : address;
+
+        responses.SaveResponses([new() { QuestionID = 1, Answer = "Yes" }]);
+
+        Assert.Equal("Unsynced", TestPhone.Eventually(() => Assert.Single(Stored())).status);
+    }
+
     [Fact]
     public void OpeningTheDashboardOnlineSendsTheUnsyncedResponses()
     {
         using var context = TestPhone.NewContext(NetworkAccess.None);
-        context.Services.GetRequiredService<ResponseService>().SaveResponses([new() { UserID = "fac-001", QuestionID = 1, Answer = "Yes", Notes = "sent later" }]);
+        var responses = context.Services.GetRequiredService<ResponseService>();
+        responses.SaveResponses([new() { UserID = "fac-001", QuestionID = 1, Answer = "Yes", Notes = "sent later" }]);
         Phone.NetworkAccess = NetworkAccess.Internet;
+        var address = responses.saveResponseListURL;
+        var silent = new TcpListener(IPAddress.Loopback, 0);
+        silent.Start();
+        responses.saveResponseListURL = $"http://127.0.0.1:{((IPEndPoint)silent.LocalEndpoint).Port}/";
+        OpenDashboard(context);
+        // The upload is still waiting for an answer: were the app closed now, the response would be sent next time.
+        Assert.Equal("Unsynced", Assert.Single(Stored()).status);
+        silent.Stop();
+        responses.saveResponseListURL = address;
 
         OpenDashboard(context);
 

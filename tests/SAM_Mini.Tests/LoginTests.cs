@@ -52,7 +52,7 @@ public class LoginTests
 
     [Theory]
     [InlineData("name@venue.co.za", "Passw0rd!", true)]
-    [InlineData("name@venue.example", "Passw0rd!", false)]
+    [InlineData("name@venue.example", "Passw0rd!", true)]
     [InlineData("name.venue.com", "Passw0rd!", false)]
     [InlineData("name@venue.com", "Password!", false)]
     [InlineData("name@venue.com", "Passw0rd", false)]

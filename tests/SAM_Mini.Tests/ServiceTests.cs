@@ -47,6 +47,7 @@ public class ServiceTests
         Assert.Equal([(7, "Wine")], (await checklists.GenerateCheckList("Suite B"))!.Select(r => (r.Id, r.ItemName)));
         Phone.NetworkAccess = NetworkAccess.None;
         Assert.Equal([8, 9], (await checklists.GenerateCheckList("Suite A"))!.Select(r => r.Id));
+        Assert.Empty((await checklists.GenerateCheckList("Suite Z"))!);
     }
 
     [Fact]
@@ -63,5 +64,17 @@ public class ServiceTests
         TestPhone.Eventually(() => Assert.Contains(TestPhone.Server.Read(TestPhone.Server.NotReceived), r => (string)r["ItemName"] == "Missing tray"));
         TestPhone.Eventually(() => Assert.Contains(TestPhone.Server.Read(TestPhone.Server.SavedChecklists), r => (string)r["ItemName"] == "Saved tray"));
         TestPhone.Eventually(() => Assert.Equal([1, 2, 3], Realm.GetInstance().All<OrderChecklist>().Select(r => r.Id).OrderBy(id => id)));
+    }
+
+    [Fact]
+    public void ChecklistRowsThatCantBeSentAreStillStored()
+    {
+        var checklists = TestPhone.NewApp().GetRequiredService<ChecklistService>();
+        checklists.sendNotReceivedURL = checklists.addChecklistURL = "http://127.0.0.1:1/";
+
+        checklists.SendNotReceivedEmail(new OrderChecklist { Id = 1, SuiteID = "11", OrderID = 100, ItemName = "Missing tray", Status = "Not Received" });
+        checklists.AddChecklist([new OrderChecklist { Id = 2, SuiteID = "11", OrderID = 100, ItemName = "Saved tray", Status = "Received" }]);
+
+        TestPhone.Eventually(() => Assert.Equal([1, 2], Realm.GetInstance().All<OrderChecklist>().Select(r => r.Id).OrderBy(id => id)));
     }
 }

@@ -7,6 +7,7 @@ using Microsoft.Maui.Storage;
 using Realms;
 using SAM_Mini.Data;
 using SAM_Mini.Services;
+using System.Globalization;
 using System.Net;
 using System.Net.Http;
 using System.Text.Json;
@@ -300,9 +301,9 @@ namespace SAM_Mini.Components
                     var checklistResponse = await response.Content.ReadFromJsonAsync<List<OrderChecklist>>();
                     var checklist = checklistResponse;
                     // Rows without an item name are dropped before the order id is read, so the
-                    // first named row decides which order this is.
-                    checklist = checklist.Where(c => c.ItemName != null).ToList();
-                    int orderID = checklist.FirstOrDefault()?.OrderID ?? 0;
+                    // first named row decides which order this is. A null body stays null.
+                    checklist = checklist?.Where(c => c.ItemName != null).ToList();
+                    int orderID = checklist?.FirstOrDefault()?.OrderID ?? 0;
 
                     // The server's OrderID decides whether a local copy is used: if the device
                     // already holds rows for that order, those are shown instead of the server
@@ -361,8 +362,8 @@ namespace SAM_Mini.Components
                 var ConnectedSuites = Realm.All<SubUserAssignedSuite>().Where(s => s.isDeleted == false).ToList();
                 SubUserAssignedSuite ConnectedSuite = ConnectedSuites.Where(s => s.Name == SelectedSuiteName).FirstOrDefault();
                 // ConnectedSuite is null when no assigned suite has the selected name, for example
-                // the empty "Select a suite" value. In that case this line throws.
-                CatererOrders = CatererOrders.Where(c => c.SuiteID == ConnectedSuite.SuiteID.ToString()).ToList();
+                // the empty "Select a suite" value. Then no order matches.
+                CatererOrders = CatererOrders.Where(c => c.SuiteID == ConnectedSuite?.SuiteID.ToString()).ToList();
                 Checklist = CatererOrders;
             }
 
@@ -390,9 +391,10 @@ namespace SAM_Mini.Components
         {
             realm.Write(() =>
             {
-                // int.Parse throws on empty or non-numeric input. The value is stored into the
-                // float Quantity field.
-                item.Quantity = int.Parse(e.Value.ToString());
+                // Empty or non-numeric input leaves the stored quantity as it was. The browser
+                // sends decimals with a point, whatever the phone's language.
+                if (float.TryParse(e.Value?.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out float quantity))
+                    item.Quantity = quantity;
             });
             return;
 
@@ -496,14 +498,19 @@ namespace SAM_Mini.Components
 
 
 
-                // Only the missing items are posted. Nothing is written locally on this path, and
-                // the checklist stays open so the user can continue.
-                using (HttpClient _httpClient = new HttpClient())
+                // Only the missing items are posted, and only with internet access. Nothing is
+                // written locally on this path, and the checklist stays open so the user can
+                // continue.
+                bool notified = Connectivity.Current.NetworkAccess == NetworkAccess.Internet;
+                if (notified)
                 {
-                    var response = await _httpClient.PostAsJsonAsync(sendNotReceivedURL, copies);
+                    using (HttpClient _httpClient = new HttpClient())
+                    {
+                        var response = await _httpClient.PostAsJsonAsync(sendNotReceivedURL, copies);
+                    }
                 }
                 isAlertError = true;
-                errorMessage = "Please ensure all items are received before saving. The caterer has been notified of the missing items.";
+                errorMessage = "Please ensure all items are received before saving." + (notified ? " The caterer has been notified of the missing items." : "");
                 showAlert();
                 IsLoading= false;
                 StateHasChanged();

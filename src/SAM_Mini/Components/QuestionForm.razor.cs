@@ -132,8 +132,8 @@ namespace SAM_Mini.Components
             builder.OpenElement(16, "div");
             builder.AddMarkupContent(17, "<label>Suite</label>\r\n\t\t");
             builder.OpenElement(18, "select");
-            // SelectedSuite holds the chosen option's SuiteID as text. It only changes through
-            // onchange, and save parses it as an int.
+            // SelectedSuite holds the chosen option's SuiteID as text. It starts at the first suite,
+            // changes through onchange, and save parses it as an int.
             builder.AddAttribute(19, "value", BindConverter.FormatValue(SelectedSuite));
             builder.AddAttribute(20, "onchange", EventCallback.Factory.CreateBinder(this, value => SelectedSuite = value, SelectedSuite));
             // Marks "value" as updated by the browser, so the renderer keeps the bound field and
@@ -285,6 +285,8 @@ namespace SAM_Mini.Components
             // Keeps only the suites in the first question's venue. If the list of questions is
             // empty, this index throws.
             Suites = Suites.Where(s => s.VenuesId == inQuestions[0].VenueId).ToList();
+            // The select shows the first suite until another is picked, so that one is chosen.
+            SelectedSuite = Suites.FirstOrDefault()?.SuiteID.ToString() ?? "";
         }
 
         //Closes the question form
@@ -444,40 +446,48 @@ namespace SAM_Mini.Components
             if (uploadMethod == "Gallery")
             {
                 //Selects a photo
-                var image = await MediaPicker.Default.PickPhotoAsync();
-
-                if (image != null)
+                try
                 {
-                    Path = image.FullPath;
-
-                    // The picked file is copied into app storage under its own file name. Any
-                    // existing file with that name is deleted first, because File.Copy without
-                    // overwrite throws when the destination exists.
-                    var localFilePath = System.IO.Path.Combine(FileSystem.AppDataDirectory, image.FileName);
-
-                    if (File.Exists(localFilePath))
-                    {
-                        File.Delete(localFilePath);
-                    }
-
-
-                    File.Copy(image.FullPath, localFilePath);
+                    var image = await MediaPicker.Default.PickPhotoAsync();
 
                     if (image != null)
                     {
-                        // Offline, the non-empty "/" placeholder lets the photo check pass without
-                        // an upload.
-                        if (Connectivity.Current.NetworkAccess == NetworkAccess.Internet)
+                        Path = image.FullPath;
+
+                        // The picked file is copied into app storage under its own file name. Any
+                        // existing file with that name is deleted first, because File.Copy without
+                        // overwrite throws when the destination exists.
+                        var localFilePath = System.IO.Path.Combine(FileSystem.AppDataDirectory, image.FileName);
+
+                        if (File.Exists(localFilePath))
                         {
-                            currentImage = await ResponseService.SavePhoto(localFilePath);
-                            Questionnaires[index].Photo = currentImage;
+                            File.Delete(localFilePath);
                         }
-                        else
+
+
+                        File.Copy(image.FullPath, localFilePath);
+
+                        if (image != null)
                         {
-                            //Selects the default image for offline mode
-                            Questionnaires[index].Photo = "/";
+                            // Offline, the non-empty "/" placeholder lets the photo check pass without
+                            // an upload.
+                            if (Connectivity.Current.NetworkAccess == NetworkAccess.Internet)
+                            {
+                                currentImage = await ResponseService.SavePhoto(localFilePath);
+                                Questionnaires[index].Photo = currentImage;
+                            }
+                            else
+                            {
+                                //Selects the default image for offline mode
+                                Questionnaires[index].Photo = "/";
+                            }
                         }
                     }
+                }
+                catch (Exception e) when (e is IOException or UnauthorizedAccessException or HttpRequestException or TaskCanceledException)
+                {
+                    // A copy or upload that fails leaves the question without a photo and the
+                    // form usable.
                 }
 
                 // isLoading is reset even when the user cancels the picker and image is null.
@@ -525,39 +535,47 @@ namespace SAM_Mini.Components
                         StateHasChanged();
                         return;
                     }
-                    string localFilePath = string.Empty;
-                    string tempFilePath = string.Empty;
-
-                    // The captured photo is written to the cache under its own file name.
-                    // File.Create replaces any existing file with that name.
-                    tempFilePath = System.IO.Path.Combine(FileSystem.CacheDirectory, image.FileName);
-
-                    // Save the file
-                    using (var sourceStream = await image.OpenReadAsync())
-                    using (var destinationStream = File.Create(tempFilePath))
+                    try
                     {
-                        // Both streams are disposed at the end of the using blocks. The file is
-                        // therefore fully written and closed before SavePhoto reads it.
-                        await sourceStream.CopyToAsync(destinationStream);
+                        string localFilePath = string.Empty;
+                        string tempFilePath = string.Empty;
 
-                        localFilePath = tempFilePath;
+                        // The captured photo is written to the cache under its own file name.
+                        // File.Create replaces any existing file with that name.
+                        tempFilePath = System.IO.Path.Combine(FileSystem.CacheDirectory, image.FileName);
+
+                        // Save the file
+                        using (var sourceStream = await image.OpenReadAsync())
+                        using (var destinationStream = File.Create(tempFilePath))
+                        {
+                            // Both streams are disposed at the end of the using blocks. The file is
+                            // therefore fully written and closed before SavePhoto reads it.
+                            await sourceStream.CopyToAsync(destinationStream);
+
+                            localFilePath = tempFilePath;
+                        }
+
+                        Path = image.FullPath;
+
+                        if (image != null)
+                        {
+                            if (Connectivity.Current.NetworkAccess == NetworkAccess.Internet)
+                            {
+                                currentImage = await ResponseService.SavePhoto(localFilePath);
+                                Questionnaires[index].Photo = currentImage;
+                            }
+                            else
+                            {
+                                Questionnaires[index].Photo = "/";
+                            }
+
+                            await Task.Delay(500);
+                        }
                     }
-
-                    Path = image.FullPath;
-
-                    if (image != null)
+                    catch (Exception e) when (e is IOException or UnauthorizedAccessException or HttpRequestException or TaskCanceledException)
                     {
-                        if (Connectivity.Current.NetworkAccess == NetworkAccess.Internet)
-                        {
-                            currentImage = await ResponseService.SavePhoto(localFilePath);
-                            Questionnaires[index].Photo = currentImage;
-                        }
-                        else
-                        {
-                            Questionnaires[index].Photo = "/";
-                        }
-
-                        await Task.Delay(500);
+                        // A copy or upload that fails leaves the question without a photo and the
+                        // form usable.
                     }
 
                     isLoading = false;

@@ -151,8 +151,8 @@ namespace SAM_Mini.Components
 
         /// <summary>
         /// When online, the questions come from the API and are upserted into Realm, so the app can
-        /// fall back to the Realm copy offline. Offline, the Realm copy is returned as it is, which
-        /// may be empty on first run.
+        /// fall back to the Realm copy offline or when the fetch fails. Then the Realm copy is
+        /// returned as it is, which may be empty on first run.
         /// </summary>
         private async Task<List<FacilitatorQuestion>> FetchQuestions()
         {
@@ -176,7 +176,7 @@ namespace SAM_Mini.Components
                 }
                 catch (Exception e)
                 {
-                    throw new Exception("Failed to fetch questions");
+                    // A failed fetch falls back to the stored questions below.
                 }
             }
 
@@ -297,9 +297,8 @@ namespace SAM_Mini.Components
         }
 
         /// <summary>
-        /// Each unsynced response is marked "Synced" in Realm before SaveResponses is called, and
-        /// SaveResponses is not awaited here. The Summary status therefore shows "Synced" even
-        /// before the upload has completed.
+        /// The unsynced responses are handed to SaveResponses, which is not awaited here; it marks
+        /// them "Synced" only once the server has taken them, so a failed upload is retried later.
         /// </summary>
         private async void SyncResponses()
         {
@@ -313,11 +312,6 @@ namespace SAM_Mini.Components
                     List<FacilitatorQuestionnaireResponse> responses = new List<FacilitatorQuestionnaireResponse>();
                     foreach (CompleteResponse unsyncedResponse in realmResponses)
                     {
-                        realm.Write(() =>
-                        {
-                            unsyncedResponse.status = "Synced";
-                            realm.Add(unsyncedResponse, update: true);
-                        });
                         responses.Add(unsyncedResponse.Response);
                     }
                     ResponseService.SaveResponses(responses);

@@ -20,7 +20,7 @@ namespace SAM_Mini.Services
 
             if (String.IsNullOrEmpty(email))
                 return false;
-            var regex = @"^([\w\.\+\-]+)@([\w\-]+)((\.(\w){2,3})+)$";
+            var regex = @"^([\w\.\+\-]+)@([\w\-]+)((\.(\w){2,})+)$";
             var match = Regex.Match(email, regex);
 
             if (true == match.Success)

@@ -104,9 +104,9 @@ namespace SAM_Mini.Services
 
                 SubUserAssignedSuite ConnectedSuite = connectedsuite.FirstOrDefault(s => s.Name == suite);
 
-                 // Assumes the suite is among the stored, non-deleted assignments; a name with no
-                 // match leaves ConnectedSuite null.
-                 checklist = checklist.Where(c => c.SuiteID == ConnectedSuite.SuiteID.ToString()).ToList();
+                 // A name with no match among the stored, non-deleted assignments leaves
+                 // ConnectedSuite null, and then no row matches.
+                 checklist = checklist.Where(c => c.SuiteID == ConnectedSuite?.SuiteID.ToString()).ToList();
 
 
                 return checklist;
@@ -182,20 +182,34 @@ namespace SAM_Mini.Services
 
                 using HttpClient _httpClient = new HttpClient();
 
-                HttpResponseMessage response = await _httpClient.PostAsJsonAsync(addChecklistURL, checklist);
+                try
+                {
+                    HttpResponseMessage response = await _httpClient.PostAsJsonAsync(addChecklistURL, checklist);
+                }
+                catch (Exception e) when (e is HttpRequestException or TaskCanceledException)
+                {
+                    // A failed send leaves the local copy saved above.
+                }
 
             }
         }
 
         /// <summary>
         /// The report is posted first, then the item is upserted locally; there is no connectivity
-        /// check here.
+        /// check here, and a report that can't be sent still leaves the item saved.
         /// </summary>
         public async void SendNotReceivedEmail(OrderChecklist checklist)
         {
             using HttpClient _httpClient = new HttpClient();
 
-            HttpResponseMessage response = await _httpClient.PostAsJsonAsync(sendNotReceivedURL, checklist);
+            try
+            {
+                HttpResponseMessage response = await _httpClient.PostAsJsonAsync(sendNotReceivedURL, checklist);
+            }
+            catch (Exception e) when (e is HttpRequestException or TaskCanceledException)
+            {
+                // The item is still saved below.
+            }
 
             Realm realm = Realm.GetInstance();
 

@@ -30,8 +30,8 @@ class ResponseService
 
     /// <summary>
     /// Upserts answers keyed by question: a question already stored keeps its record Id, a new one
-    /// gets the next free Id. Status is "Synced" or "Unsynced" depending on connectivity when this
-    /// runs.
+    /// gets the next free Id. Status is "Synced" when the server took the list while online, else
+    /// "Unsynced".
     /// </summary>
     internal async void SaveResponses(List<FacilitatorQuestionnaireResponse> responses)
     {
@@ -47,8 +47,14 @@ class ResponseService
         {
             var content = new StringContent(JsonSerializer.Serialize(responses), Encoding.UTF8, "application/json");
             // The whole list goes in one request, and it is awaited before anything is written
-            // locally.
-            await _httpClient.PostAsync(saveResponseListURL, content);
+            // locally. A list the server did not take, or could not be sent, is stored "Unsynced".
+            string syncStatus = "Unsynced";
+            try
+            {
+                HttpResponseMessage sent = await _httpClient.PostAsync(saveResponseListURL, content);
+                if (sent.IsSuccessStatusCode) syncStatus = "Synced";
+            }
+            catch (Exception e) when (e is HttpRequestException or TaskCanceledException) { }
 
             foreach(FacilitatorQuestionnaireResponse response in responses) 
             {
@@ -60,7 +66,7 @@ class ResponseService
                     {
                         Id = GetResponseIDByQuestionID(existingResponses, response.QuestionID),
                         Response = response,
-                        status = "Synced"
+                        status = syncStatus
                     });
                 }
                 else
@@ -69,7 +75,7 @@ class ResponseService
                     {
                         Id = responseID,
                         Response = response,
-                        status = "Synced"
+                        status = syncStatus
                     });
                     // Only questions not yet stored take up an Id.
                     responseID++;
