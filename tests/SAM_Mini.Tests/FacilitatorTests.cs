@@ -69,7 +69,7 @@ public class FacilitatorTests
         Phone.NetworkAccess = network;
         var api = Environment.GetEnvironmentVariable("SAM_MINI_API");
         // The services already hold their addresses; only the question fetch, which reads its address when it runs, fails.
-        Environment.SetEnvironmentVariable("SAM_MINI_API", "http://127.0.0.1:1");
+        Environment.SetEnvironmentVariable("SAM_MINI_API", TestPhone.Unreachable);
         try
         {
             var dashboard = OpenDashboard(context);
@@ -199,7 +199,7 @@ public class FacilitatorTests
         using var context = TestPhone.NewContext();
         File.WriteAllBytes(Path.Combine(TestPhone.Device, folder, "suite.png"), [1, 2, 3]);
         Phone.Permission = PermissionStatus.Denied;
-        context.Services.GetRequiredService<ResponseService>().postUploadPhotoURL = "http://127.0.0.1:1/";
+        context.Services.GetRequiredService<ResponseService>().postUploadPhotoURL = TestPhone.Unreachable;
         var form = TakePhoto(context, option);
 
         form.InvokeAsync(() => Click(form, "Save")).Wait();
@@ -224,7 +224,7 @@ public class FacilitatorTests
 
     [Theory]
     [InlineData("/api/None")]
-    [InlineData("http://127.0.0.1:1/")]
+    [InlineData(TestPhone.Unreachable)]
     public void ResponsesTheServerDoesNotTakeAreStoredUnsynced(string address)
     {
         var responses = TestPhone.NewApp().GetRequiredService<ResponseService>();

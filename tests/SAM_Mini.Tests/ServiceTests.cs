@@ -70,7 +70,7 @@ public class ServiceTests
     public void ChecklistRowsThatCantBeSentAreStillStored()
     {
         var checklists = TestPhone.NewApp().GetRequiredService<ChecklistService>();
-        checklists.sendNotReceivedURL = checklists.addChecklistURL = "http://127.0.0.1:1/";
+        checklists.sendNotReceivedURL = checklists.addChecklistURL = TestPhone.Unreachable;
 
         checklists.SendNotReceivedEmail(new OrderChecklist { Id = 1, SuiteID = "11", OrderID = 100, ItemName = "Missing tray", Status = "Not Received" });
         checklists.AddChecklist([new OrderChecklist { Id = 2, SuiteID = "11", OrderID = 100, ItemName = "Saved tray", Status = "Received" }]);

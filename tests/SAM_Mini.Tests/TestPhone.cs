@@ -31,6 +31,9 @@ public static class TestPhone
 
     public static string Device { get; private set; } = "";
 
+    /// <summary>An address where nothing listens: requests to it fail at once.</summary>
+    public const string Unreachable = "http://127.0.0.1:1/";
+
     public static IServiceProvider NewApp(NetworkAccess network = NetworkAccess.Internet)
     {
         _ = Server;
