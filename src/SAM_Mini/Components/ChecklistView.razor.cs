@@ -72,7 +72,7 @@ namespace SAM_Mini.Components
                 __builder.OpenElement(12, "button");
                 __builder.AddAttribute(13, "type", "button");
                 __builder.AddAttribute(14, "class", "close");
-                __builder.AddAttribute(15, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new System.Action(dismissAlert)));
+                __builder.AddAttribute(15, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, dismissAlert));
                 __builder.AddMarkupContent(16, "×");
                 __builder.CloseElement();
                 __builder.CloseElement();
@@ -104,7 +104,7 @@ namespace SAM_Mini.Components
             __builder.AddAttribute(33, "style", "margin-bottom: 20px;");
             __builder.OpenElement(34, "button");
             __builder.AddAttribute(35, "class", "btn btn-primary btn-select");
-            __builder.AddAttribute(36, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new System.Action(selectVenue)));
+            __builder.AddAttribute(36, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, selectVenue));
             __builder.AddContent(37, "Select Venue");
             __builder.CloseElement();
             __builder.CloseElement();
@@ -138,7 +138,7 @@ namespace SAM_Mini.Components
                 __builder.AddAttribute(55, "style");
                 __builder.OpenElement(56, "button");
                 __builder.AddAttribute(57, "class", "btn btn-primary btn-select");
-                __builder.AddAttribute(58, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new System.Action(selectSuite)));
+                __builder.AddAttribute(58, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, selectSuite));
                 __builder.AddContent(59, "Select Suite");
                 __builder.CloseElement();
                 __builder.CloseElement();
@@ -211,10 +211,10 @@ namespace SAM_Mini.Components
                         __builder.AddMarkupContent(90, "<label>Quantity Remaining:</label>\r\n\t\t\t\t\t\t");
                         __builder.OpenElement(91, "input");
                         __builder.AddAttribute(92, "value", item.Quantity);
-                        __builder.AddAttribute(93, "onchange", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.ChangeEventArgs>(this, (System.Action<Microsoft.AspNetCore.Components.ChangeEventArgs>)(e =>
+                        __builder.AddAttribute(93, "onchange", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.ChangeEventArgs>(this, e =>
                         {
                             UpdateQuantity(item, e);
-                        })));
+                        }));
                         __builder.AddAttribute(94, "style", "margin-top: 10px; border: 1px solid black; padding: 5px;");
                         __builder.CloseElement();
                         __builder.CloseElement();
@@ -228,7 +228,7 @@ namespace SAM_Mini.Components
                     __builder.OpenElement(95, "div");
                     __builder.OpenElement(96, "button");
                     __builder.AddAttribute(97, "class", "btn btn-primary btn-save");
-                    __builder.AddAttribute(98, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new System.Action(Save)));
+                    __builder.AddAttribute(98, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, Save));
                     __builder.AddContent(99, "Save");
                     __builder.CloseElement();
                     __builder.CloseElement();

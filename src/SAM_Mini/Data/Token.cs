@@ -23,7 +23,7 @@ namespace SAM_Mini.Data
 		public string AccessToken { get; set; }
 
 		[PropertyChanged.DoNotNotify]
-		public System.Nullable<int> ExpiresIn { get; set; }
+		public int? ExpiresIn { get; set; }
 
 		[PropertyChanged.DoNotNotify]
 		public string RefreshToken { get; set; }

@@ -58,7 +58,7 @@ namespace SAM_Mini.Services
 
 
                     // The JSON round trip returns plain copies detached from the Realm instance.
-                    string json = JsonSerializer.Serialize<List<OrderChecklist>>(checkListCheck);
+                    string json = JsonSerializer.Serialize(checkListCheck);
                     List<OrderChecklist>? serializedChecklist = JsonSerializer.Deserialize<List<OrderChecklist>>(json);
 
                     return serializedChecklist;

@@ -71,15 +71,15 @@ namespace Microsoft.Maui.Controls
 		}
 
 		internal static Animation TextColorTo_GetAnimationRed(SearchBar element, float targetRed)
-			=> new((v) => ((SearchBar)element).TextColor = ((SearchBar)element).TextColor.WithRed(v), ((SearchBar)element).TextColor.Red, targetRed);
+			=> new((v) => element.TextColor = element.TextColor.WithRed(v), element.TextColor.Red, targetRed);
 
 		internal static Animation TextColorTo_GetAnimationGreen(SearchBar element, float targetGreen)
-			=> new((v) => ((SearchBar)element).TextColor = ((SearchBar)element).TextColor.WithGreen(v), ((SearchBar)element).TextColor.Green, targetGreen);
+			=> new((v) => element.TextColor = element.TextColor.WithGreen(v), element.TextColor.Green, targetGreen);
 
 		internal static Animation TextColorTo_GetAnimationBlue(SearchBar element, float targetBlue)
-			=> new((v) => ((SearchBar)element).TextColor = ((SearchBar)element).TextColor.WithBlue(v), ((SearchBar)element).TextColor.Blue, targetBlue);
+			=> new((v) => element.TextColor = element.TextColor.WithBlue(v), element.TextColor.Blue, targetBlue);
 
 		internal static Animation TextColorTo_GetAnimationAlpha(SearchBar element, float targetAlpha)
-			=> new((v) => ((SearchBar)element).TextColor = ((SearchBar)element).TextColor.WithAlpha((float)v), ((SearchBar)element).TextColor.Alpha, targetAlpha);
+			=> new((v) => element.TextColor = element.TextColor.WithAlpha((float)v), element.TextColor.Alpha, targetAlpha);
 	}
 }
