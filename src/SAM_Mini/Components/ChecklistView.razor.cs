@@ -298,8 +298,7 @@ namespace SAM_Mini.Components
                     req.Value = SelectedSuiteName;
 
                     var response = await _httpClient.PostAsJsonAsync(getChecklistURL, req);
-                    var checklistResponse = await response.Content.ReadFromJsonAsync<List<OrderChecklist>>();
-                    var checklist = checklistResponse;
+                    var checklist = await response.Content.ReadFromJsonAsync<List<OrderChecklist>>();
                     // Rows without an item name are dropped before the order id is read, so the
                     // first named row decides which order this is. A null body stays null.
                     checklist = checklist?.Where(c => c.ItemName != null).ToList();
@@ -317,8 +316,7 @@ namespace SAM_Mini.Components
                         // checklist shown here is detached from Realm. Edits to these items then
                         // run inside realm.Write without being live managed objects, and Save
                         // writes them back with update semantics.
-                        var realmorderDeep = JsonSerializer.Deserialize<List<OrderChecklist>>(JsonSerializer.Serialize(realmorders));
-                        Checklist = realmorderDeep;
+                        Checklist = JsonSerializer.Deserialize<List<OrderChecklist>>(JsonSerializer.Serialize(realmorders));
                     }
                     else
                     {
@@ -396,8 +394,6 @@ namespace SAM_Mini.Components
                 if (float.TryParse(e.Value?.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out float quantity))
                     item.Quantity = quantity;
             });
-            return;
-
         }
 
         /// <summary>
@@ -417,7 +413,6 @@ namespace SAM_Mini.Components
             });
 
             await InvokeAsync(StateHasChanged);
-            return;
         }
 
         /// <summary>
@@ -435,7 +430,6 @@ namespace SAM_Mini.Components
             });
 
             await InvokeAsync(StateHasChanged);
-            return;
         }
 
 
@@ -506,7 +500,7 @@ namespace SAM_Mini.Components
                 {
                     using (HttpClient _httpClient = new HttpClient())
                     {
-                        var response = await _httpClient.PostAsJsonAsync(sendNotReceivedURL, copies);
+                        await _httpClient.PostAsJsonAsync(sendNotReceivedURL, copies);
                     }
                 }
                 isAlertError = true;
@@ -540,7 +534,7 @@ namespace SAM_Mini.Components
                 {
                     using (HttpClient _httpClient = new HttpClient())
                     {
-                        var response = await _httpClient.PostAsJsonAsync(addChecklistURL, copies);
+                        await _httpClient.PostAsJsonAsync(addChecklistURL, copies);
                     }
                 }
 

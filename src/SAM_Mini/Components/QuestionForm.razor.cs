@@ -497,7 +497,6 @@ namespace SAM_Mini.Components
             else if (uploadMethod == "Camera")
             {
                 //Fetches camera permission
-                var CameraPermission = false;
                 // The user is only asked for permission when it is not already granted. Any result
                 // other than Granted leaves the camera unused.
                 var status = await Permissions.CheckStatusAsync<Permissions.Camera>();
@@ -506,14 +505,7 @@ namespace SAM_Mini.Components
                     status = await Permissions.RequestAsync<Permissions.Camera>();
                 }
 
-                if (status == PermissionStatus.Granted)
-                {
-                    CameraPermission = true;
-                }
-                else
-                {
-                    CameraPermission = false;
-                }
+                bool CameraPermission = status == PermissionStatus.Granted;
 
                 //Dispatches taking a photo to stop a crash from occuring
                 Dispatcher.Dispatch(async () =>
@@ -537,22 +529,17 @@ namespace SAM_Mini.Components
                     }
                     try
                     {
-                        string localFilePath = string.Empty;
-                        string tempFilePath = string.Empty;
-
                         // The captured photo is written to the cache under its own file name.
                         // File.Create replaces any existing file with that name.
-                        tempFilePath = System.IO.Path.Combine(FileSystem.CacheDirectory, image.FileName);
+                        string localFilePath = System.IO.Path.Combine(FileSystem.CacheDirectory, image.FileName);
 
                         // Save the file
                         using (var sourceStream = await image.OpenReadAsync())
-                        using (var destinationStream = File.Create(tempFilePath))
+                        using (var destinationStream = File.Create(localFilePath))
                         {
                             // Both streams are disposed at the end of the using blocks. The file is
                             // therefore fully written and closed before SavePhoto reads it.
                             await sourceStream.CopyToAsync(destinationStream);
-
-                            localFilePath = tempFilePath;
                         }
 
                         Path = image.FullPath;

@@ -23,10 +23,7 @@ namespace SAM_Mini.Services
             var regex = @"^([\w\.\+\-]+)@([\w\-]+)((\.(\w){2,})+)$";
             var match = Regex.Match(email, regex);
 
-            if (true == match.Success)
-                return true;
-            else
-                return false;
+            return match.Success;
         }
 
         /// <summary>

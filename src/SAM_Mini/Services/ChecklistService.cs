@@ -58,10 +58,7 @@ namespace SAM_Mini.Services
 
 
                     // The JSON round trip returns plain copies detached from the Realm instance.
-                    string json = JsonSerializer.Serialize(checkListCheck);
-                    List<OrderChecklist>? serializedChecklist = JsonSerializer.Deserialize<List<OrderChecklist>>(json);
-
-                    return serializedChecklist;
+                    return JsonSerializer.Deserialize<List<OrderChecklist>>(JsonSerializer.Serialize(checkListCheck));
                 }
               
                 if (checklist != null)
@@ -184,7 +181,7 @@ namespace SAM_Mini.Services
 
                 try
                 {
-                    HttpResponseMessage response = await _httpClient.PostAsJsonAsync(addChecklistURL, checklist);
+                    await _httpClient.PostAsJsonAsync(addChecklistURL, checklist);
                 }
                 catch (Exception e) when (e is HttpRequestException or TaskCanceledException)
                 {
@@ -204,7 +201,7 @@ namespace SAM_Mini.Services
 
             try
             {
-                HttpResponseMessage response = await _httpClient.PostAsJsonAsync(sendNotReceivedURL, checklist);
+                await _httpClient.PostAsJsonAsync(sendNotReceivedURL, checklist);
             }
             catch (Exception e) when (e is HttpRequestException or TaskCanceledException)
             {

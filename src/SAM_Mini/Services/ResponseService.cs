@@ -185,11 +185,11 @@ class ResponseService
     internal int GetNextResponseId()
     {
         Realm realm = Realm.GetInstance();
-        var latesResponse = realm.All<CompleteResponse>().OrderByDescending(r => r.Id).FirstOrDefault();
+        var latestResponse = realm.All<CompleteResponse>().OrderByDescending(r => r.Id).FirstOrDefault();
 
-        if(latesResponse != null)
+        if(latestResponse != null)
         {
-            return latesResponse.Id + 1;
+            return latestResponse.Id + 1;
         }
 
         // An empty store starts numbering at 1.

@@ -37,9 +37,7 @@ namespace SAM_Mini.Services
             var request = new { username = username };
             var response = await _httpClient.PostAsJsonAsync(checkFacilitatorAccessURL, request);
             // Null when the body is the JSON literal null.
-            var res = await response.Content.ReadFromJsonAsync<FacilitatorSubuser>();
-
-            return res;
+            return await response.Content.ReadFromJsonAsync<FacilitatorSubuser>();
         }
 
         public async Task<CatererSubUser?> CheckCatererAccess(string username)
@@ -48,9 +46,7 @@ namespace SAM_Mini.Services
 
             var request = new { username = username };
             var response = await _httpClient.PostAsJsonAsync(checkCatererAccessURL, request);
-            var res = await response.Content.ReadFromJsonAsync<CatererSubUser>();
-
-            return res;
+            return await response.Content.ReadFromJsonAsync<CatererSubUser>();
         }
 
         public async Task<string> GetUserID()
@@ -88,9 +84,7 @@ namespace SAM_Mini.Services
         {
             using var _httpClient = new HttpClient();
 
-            var sUsers = await _httpClient.GetFromJsonAsync<List<FacilitatorSubuser>>(getFacilitatorSubUsersURL);
-
-            return sUsers;
+            return await _httpClient.GetFromJsonAsync<List<FacilitatorSubuser>>(getFacilitatorSubUsersURL);
 
         }
 
@@ -98,9 +92,7 @@ namespace SAM_Mini.Services
         {
             using var _httpClient = new HttpClient();
 
-            var sUsers = await _httpClient.GetFromJsonAsync<List<CatererSubUser>>(getCatererSubUsersURL);
-
-            return sUsers;
+            return await _httpClient.GetFromJsonAsync<List<CatererSubUser>>(getCatererSubUsersURL);
 
         }
 
@@ -111,9 +103,7 @@ namespace SAM_Mini.Services
             // Fetches the full list and filters here; matching is exact and case-sensitive, and
             // duplicates yield the first.
             var users = await _httpClient.GetFromJsonAsync<List<FacilitatorSubuser>>(getFacilitatorSubUsersURL);
-            var user = users.Where((s) => { return s.UserID == userID; }).FirstOrDefault();
-
-            return user;
+            return users.Where(s => s.UserID == userID).FirstOrDefault();
         }
 
         public async Task<CatererSubUser?> GetCatererSubUserByUserID(string userID)
@@ -121,9 +111,7 @@ namespace SAM_Mini.Services
             using var _httpClient = new HttpClient();
 
             var users = await _httpClient.GetFromJsonAsync<List<CatererSubUser>>(getCatererSubUsersURL);
-            var user = users.Where((s) => { return s.UserID == userID; }).FirstOrDefault();
-
-            return user;
+            return users.Where(s => s.UserID == userID).FirstOrDefault();
         }
 
 
@@ -135,8 +123,7 @@ namespace SAM_Mini.Services
             // without a request.
             if (Connectivity.Current.NetworkAccess != NetworkAccess.Internet)
             {
-                List<SubUserAssignedSuite> suitesLocal =  realm.All<SubUserAssignedSuite>().Where(s => s.isDeleted == false).ToList();
-                return suitesLocal;
+                return realm.All<SubUserAssignedSuite>().Where(s => s.isDeleted == false).ToList();
             }
 
             using var _httpClient = new HttpClient();
@@ -166,9 +153,7 @@ namespace SAM_Mini.Services
 
             var request = new { userID = userID };
             var response = await _httpClient.PostAsJsonAsync(getAssignedVenuesURL, request);
-            var venues = await response.Content.ReadFromJsonAsync<List<ELSAVO_Venues>>();
-
-            return venues;
+            return await response.Content.ReadFromJsonAsync<List<ELSAVO_Venues>>();
         }
     }
 }
