@@ -213,7 +213,7 @@ namespace SAM_Mini.Components
                 {
                     builder.OpenComponent<DropdownSelector>(0);
                     builder.AddAttribute(1, "inSelector", Venues);
-                    builder.AddAttribute(2, "OnOptionSelected", EventCallback.Factory.Create<ELSAVO_Venues>(this, handelOnOptionSelected));
+                    builder.AddAttribute(2, "OnOptionSelected", EventCallback.Factory.Create<ELSAVO_Venues>(this, handleOnOptionSelected));
                     builder.CloseComponent();
                 };
             }
@@ -226,7 +226,7 @@ namespace SAM_Mini.Components
         /// Picking a suite filters its questions and opens the form if any exist. A venue with an
         /// empty name leaves the text empty, so the screen treats it as if no suite were picked.
         /// </summary>
-        private async void handelOnOptionSelected(ELSAVO_Venues selectedVenue)
+        private async void handleOnOptionSelected(ELSAVO_Venues selectedVenue)
         {
             SelectedVenue = selectedVenue;
             SelectedVenueText = SelectedVenue.Name;

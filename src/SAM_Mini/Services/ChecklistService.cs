@@ -48,17 +48,17 @@ namespace SAM_Mini.Services
                 checklist = checklist.Where(c => c.ItemName != null).ToList();
 
                 // An empty list gives ID 0, so only stored rows with OrderID 0 would be matched.
-                int checkID = checklist?.FirstOrDefault()?.OrderID ?? 0;
+                int orderID = checklist?.FirstOrDefault()?.OrderID ?? 0;
 
-                List<OrderChecklist>? checkListCheck = realm.All<OrderChecklist>().ToList();
-                checkListCheck = checkListCheck.Where(c => c.OrderID == checkID).ToList();
+                List<OrderChecklist>? storedChecklist = realm.All<OrderChecklist>().ToList();
+                storedChecklist = storedChecklist.Where(c => c.OrderID == orderID).ToList();
 
-                if (checkListCheck.Count > 0)
+                if (storedChecklist.Count > 0)
                 {
 
 
                     // The JSON round trip returns plain copies detached from the Realm instance.
-                    return JsonSerializer.Deserialize<List<OrderChecklist>>(JsonSerializer.Serialize(checkListCheck));
+                    return JsonSerializer.Deserialize<List<OrderChecklist>>(JsonSerializer.Serialize(storedChecklist));
                 }
               
                 if (checklist != null)
@@ -97,9 +97,9 @@ namespace SAM_Mini.Services
 
                 List<OrderChecklist>? checklist = realm.All<OrderChecklist>().ToList();
 
-                List<SubUserAssignedSuite> connectedsuite = realm.All<SubUserAssignedSuite>().Where(s => s.isDeleted == false).ToList();
+                List<SubUserAssignedSuite> connectedSuites = realm.All<SubUserAssignedSuite>().Where(s => s.isDeleted == false).ToList();
 
-                SubUserAssignedSuite ConnectedSuite = connectedsuite.FirstOrDefault(s => s.Name == suite);
+                SubUserAssignedSuite ConnectedSuite = connectedSuites.FirstOrDefault(s => s.Name == suite);
 
                  // A name with no match among the stored, non-deleted assignments leaves
                  // ConnectedSuite null, and then no row matches.
